@@ -1,0 +1,32 @@
+using System;
+using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
+
+namespace Oblalix.Web.Foundation;
+
+/// <summary>
+/// Excel导出结果
+/// </summary>
+[Serializable]
+public class ExportResult
+{
+    /// <summary>
+    /// 导出是否成功
+    /// </summary>
+    [Display(Name = "导出是否成功")]
+    [DefaultValue(false)]
+    public bool IsSuccessful { get; set; }
+
+    /// <summary>
+    /// 导出结果文件流
+    /// </summary>
+    [Display(Name = "导出结果文件流")]
+    [DefaultValue(null)]
+    public byte[] FileByte { get; set; }
+
+    /// <summary>
+    /// 导出结果提示
+    /// </summary>
+    [Display(Name = "导出结果提示")]
+    public string ResultsTips { get; set; }
+}

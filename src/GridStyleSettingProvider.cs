@@ -1,0 +1,16 @@
+using Volo.Abp.Settings;
+
+namespace Oblalix.Web.Foundation;
+
+public class GridStyleSettingProvider : SettingDefinitionProvider
+{
+    public override void Define(ISettingDefinitionContext context)
+    {
+        // Values are stored as strings, so "true" must be parsed by readers. Both are visible to
+        // clients and inherited.
+        context.Add(
+            new SettingDefinition("App.TableStyle.TableSize", "Default", isVisibleToClients: true, isInherited: true),
+            new SettingDefinition("App.TableStyle.Bordered", "true", isVisibleToClients: true, isInherited: true)
+        );
+    }
+}
