@@ -1,66 +1,95 @@
+using System.Reflection;
+using System.Linq;
 using AutoMapper;
 
-namespace Oblalix.Web.Foundation;
-
-public static class AutoMapperExtensions
+namespace Oblalix.Web.Foundation
 {
     /// <summary>
-    /// Ignores every destination member whose name has no source property of the same name, so
-    /// AutoMapper's configuration check does not report them as unmapped. Names must match exactly;
-    /// types are not compared.
+    /// Each helper works from property names given as strings, so renaming a property silently
+    /// drops its ignore rule.
     /// </summary>
-    public static IMappingExpression<TSource, TDestination> IgnoreAllPropertiesDestinationWithout<TSource, TDestination>(
-        this IMappingExpression<TSource, TDestination> expression)
+    public static class AutoMapperExtensions
     {
-        var destProps = typeof(TSource).GetProperties().Select(p => p.Name);
-        foreach (var prop in typeof(TDestination).GetProperties().Select(p => p.Name).Except(destProps))
+        /// <summary>
+        /// 自动忽略所有 Destination 存在但 Source 不存在的属性
+        /// </summary>
+        public static IMappingExpression<TSource, TDestination> IgnoreAllPropertiesDestinationWithout<TSource, TDestination>(
+            this IMappingExpression<TSource, TDestination> expression)
         {
-            expression.ForMember(prop, opt => opt.Ignore());
-        }
-        return expression;
-    }
+            // Names are compared case-sensitively, and only public properties are read.
+            var sourceProperties = typeof(TSource).GetProperties().Select(p => p.Name);
+            var destProperties = typeof(TDestination).GetProperties().Select(p => p.Name);
+            // Except also removes duplicate names, so a property hidden with new is ignored only
+            // once.
+            var propertiesToIgnore = destProperties.Except(sourceProperties);
+            
+            foreach (var property in propertiesToIgnore)
+            {
+                // Ignored members keep whatever value the destination already holds or was
+                // constructed with.
+                expression.ForMember(property, opt => opt.Ignore());
+            }
 
-    public static IMappingExpression<TSource, TDestination> IgnoreConcurrencyStamp<TSource, TDestination>(
-        this IMappingExpression<TSource, TDestination> expression)
-    {
-        // Checked first because ForMember with a name the destination lacks fails when the map is
-        // configured.
-        if (typeof(TDestination).GetProperty(nameof(BasicInfoDto.ConcurrencyStamp)) != null)
+            return expression;
+        }
+
+        /// <summary>
+        /// 自动忽略 ConcurrencyStamp
+        /// </summary>
+        public static IMappingExpression<TSource, TDestination> IgnoreConcurrencyStamp<TSource, TDestination>(
+            this IMappingExpression<TSource, TDestination> expression)
         {
-            expression.ForMember(nameof(BasicInfoDto.ConcurrencyStamp), opt => opt.Ignore());
-        }
-        return expression;
-    }
+            // Looks the property up only on the destination; a source without the member needs no
+            // rule. When the destination lacks the name, nothing is registered and the expression
+            // is returned unchanged.
+            if (typeof(TDestination).GetProperty("ConcurrencyStamp") != null)
+            {
+                expression.ForMember("ConcurrencyStamp", opt => opt.Ignore());
+            }
 
-    public static IMappingExpression<TSource, TDestination> IgnoreId<TSource, TDestination>(
-        this IMappingExpression<TSource, TDestination> expression)
-    {
-        if (typeof(TDestination).GetProperty(nameof(OwnerBasicInfoDto.Id)) != null)
+            return expression;
+        }
+
+        /// <summary>
+        /// 自动忽略 Id
+        /// </summary>
+        public static IMappingExpression<TSource, TDestination> IgnoreId<TSource, TDestination>(
+            this IMappingExpression<TSource, TDestination> expression)
         {
-            expression.ForMember(nameof(OwnerBasicInfoDto.Id), opt => opt.Ignore());
-        }
-        return expression;
-    }
+            if (typeof(TDestination).GetProperty("Id") != null)
+            {
+                expression.ForMember("Id", opt => opt.Ignore());
+            }
 
-    public static IMappingExpression<TSource, TDestination> IgnoreTenantId<TSource, TDestination>(
-        this IMappingExpression<TSource, TDestination> expression)
-    {
-        if (typeof(TDestination).GetProperty(nameof(OwnerBasicInfoDto.TenantId)) != null)
+            return expression;
+        }
+
+        /// <summary>
+        /// 自动忽略 TenantId
+        /// </summary>
+        public static IMappingExpression<TSource, TDestination> IgnoreTenantId<TSource, TDestination>(
+            this IMappingExpression<TSource, TDestination> expression)
         {
-            expression.ForMember(nameof(OwnerBasicInfoDto.TenantId), opt => opt.Ignore());
-        }
-        return expression;
-    }
+            if (typeof(TDestination).GetProperty("TenantId") != null)
+            {
+                expression.ForMember("TenantId", opt => opt.Ignore());
+            }
 
-    /// <summary>
-    /// Both helpers skip silently when the destination lacks the member, so this suits any DTO
-    /// pair.
-    /// </summary>
-    public static IMappingExpression<TSource, TDestination> IgnoreIdAndTenantId<TSource, TDestination>(
-        this IMappingExpression<TSource, TDestination> expression)
-    {
-        expression.IgnoreId();
-        expression.IgnoreTenantId();
-        return expression;
+            return expression;
+        }
+
+        /// <summary>
+        /// 自动忽略 Id 和 TenantId
+        /// </summary>
+        public static IMappingExpression<TSource, TDestination> IgnoreIdAndTenantId<TSource, TDestination>(
+            this IMappingExpression<TSource, TDestination> expression)
+        {
+            // Each call checks its own property independently, so the order does not matter. A
+            // destination with only one of the two properties still gets that one ignored.
+            expression.IgnoreId();
+            expression.IgnoreTenantId();
+
+            return expression;
+        }
     }
 }

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using System;
+using System.Linq.Expressions;
 
 /// <summary>
 /// Helpers for building bulk update setter chains that also refresh the row's concurrency stamp.
@@ -12,7 +13,7 @@ public static class EfCoreUpdateSetExtensions
         // Writes a fresh 32-character hex GUID to the shadow "ConcurrencyStamp" property, so
         // readers holding the old stamp fail their next update.
         return setters.SetProperty(
-            (Func<TEntity, string>)(x => EF.Property<string>(x,"ConcurrencyStamp" )),
-            (Func<TEntity, string>)(_ => Guid.NewGuid().ToString("N")));
+            (Expression<Func<TEntity, string>>)(x => EF.Property<string>(x,"ConcurrencyStamp" )),
+            Guid.NewGuid().ToString("N"));
     }
 }

@@ -1,11 +1,17 @@
-namespace Oblalix.Web.Foundation;
-
-public static class GridStyleSettingNames
+namespace Oblalix.Web.Foundation
 {
     /// <summary>
-    /// Setting keys; renaming one orphans values already saved under it.
+    /// 表格样式设置常量
     /// </summary>
-    public const string Bordered = "App.TableStyle.Bordered";
+    public static class GridStyleSettingNames
+    {
+        /// <summary>
+        /// All keys share the App.TableStyle prefix; keep it for new names.
+        /// </summary>
+        public const string Bordered = "App.TableStyle.Bordered";
 
-    public const string TableSize = "App.TableStyle.TableSize";
+        public const string TableSize = "App.TableStyle.TableSize";
+
+        public const string PaginationPosition = "App.TableStyle.PaginationPosition";
+    }
 }

@@ -20,3 +20,11 @@ public interface IOneAppService<TKey>
     /// </summary>
     Task DeleteAsync(TKey id);
 }
+
+/// <summary>
+/// The contract of OneAppService; it adds nothing to <see cref="IOneAppService{TKey}"/>.
+/// </summary>
+public interface IOneAppService<TGetOutputDto, TGetListOutputDto, TKey, TGetListInput, TCreateInput, TUpdateInput>
+    : IOneAppService<TKey>
+{
+}

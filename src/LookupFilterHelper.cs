@@ -58,6 +58,11 @@ namespace Oblalix.Web.Foundation
                 var valueStr = value.ToString()?.Trim();
                 if (string.IsNullOrWhiteSpace(valueStr)) continue;
 
+                // Field names must be dotted identifiers, e.g. Order.Customer_Name, so raw text
+                // cannot be spliced into the expression as a member.
+                if (!IsMemberPath(key.Trim()))
+                    throw new ArgumentException($"无效的字段名称: {key.Trim()}", nameof(keyValuePair));
+
                 // 根据值类型决定匹配方式
                 string valueExpression;
                 // Only int and bool compare exactly. Long, decimal, DateTime and all other types
@@ -88,6 +93,24 @@ namespace Oblalix.Web.Foundation
                 sb.Append(valueExpression);
             }
             return Task.FromResult(sb.ToString());
+        }
+
+        private static bool IsMemberPath(string field)
+        {
+            foreach (var segment in field.Split('.'))
+            {
+                // Each segment must start with a letter or underscore, so "a..b", ".a" and "1a"
+                // are rejected.
+                if (segment.Length == 0 || !(char.IsLetter(segment[0]) || segment[0] == '_'))
+                    return false;
+
+                foreach (var c in segment)
+                {
+                    if (!char.IsLetterOrDigit(c) && c != '_')
+                        return false;
+                }
+            }
+            return true;
         }
     }
 }

@@ -51,4 +51,14 @@ public class EncryptionConverter : ValueConverter<string, string>
     /// </summary>
     public static Func<string, string>? EncryptFunc { get; set; }
     public static Func<string, string>? DecryptFunc { get; set; }
+
+    /// <summary>
+    /// A value passes unchanged while its function is unset.
+    /// </summary>
+    public EncryptionConverter()
+        : base(
+            v => EncryptFunc == null ? v : EncryptFunc(v),
+            v => DecryptFunc == null ? v : DecryptFunc(v))
+    {
+    }
 }

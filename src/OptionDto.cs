@@ -23,6 +23,13 @@ namespace Oblalix.Web.Foundation
         public string Value { get; set; }
 
         /// <summary>
+        /// 选项值
+        /// </summary>
+        [Display(Name = "选项值")]
+        [DefaultValue(null)]
+        public Guid? GuidValue { get; set; }
+
+        /// <summary>
         /// 是否禁用
         /// </summary>
         [Display(Name = "是否禁用")]

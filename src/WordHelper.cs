@@ -13,6 +13,17 @@ using Volo.Abp.DistributedLocking;
 namespace Oblalix.Web.Foundation
 {
     /// <summary>
+    /// Word文档助手
+    /// </summary>
+    public interface IWordHelper
+    {
+        /// <summary>
+        /// 批量生成word
+        /// </summary>
+        Task Batchgenerate<T>(IEnumerable<T> items);
+    }
+
+    /// <summary>
     /// Fills Template.docx from the desktop once per item and writes numbered copies to
     /// WordBatchOutput.
     /// </summary>

@@ -1,8 +1,0 @@
-namespace Oblalix.Web.Reserved;
-
-/// <summary>
-/// Empty internal placeholder type; it declares no members.
-/// </summary>
-internal class Reserved
-{
-}

@@ -1,0 +1,13 @@
+// Stand-in for the ABP package Volo.Abp.Uow, which is not served here: starts units of work.
+namespace Volo.Abp.Uow;
+
+/// <summary>
+/// Starts units of work.
+/// </summary>
+public interface IUnitOfWorkManager
+{
+    /// <summary>
+    /// Starts a unit of work with the given options.
+    /// </summary>
+    IUnitOfWork Begin(AbpUnitOfWorkOptions options, bool requiresNew = false);
+}
