@@ -1,0 +1,62 @@
+using System.Net;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Localization;
+using Volo.Abp.Security.Encryption;
+
+namespace Oblalix.Web.Foundation.Tests;
+
+public class ModuleTests
+{
+    private sealed class CountingHandler(params HttpStatusCode[] statuses) : HttpMessageHandler
+    {
+        public int Calls;
+
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            var status = statuses[Math.Min(Calls++, statuses.Length - 1)];
+            return Task.FromResult(new HttpResponseMessage(status) { Content = new StringContent("body") });
+        }
+    }
+
+    [Fact]
+    public async Task J1_module_starts_resolves_services_and_configures_yq_and_encryption()
+    {
+        var handler = new CountingHandler(HttpStatusCode.ServiceUnavailable, HttpStatusCode.OK);
+        using var app = TestApp.Create(services =>
+            services.AddHttpClient("yq").ConfigurePrimaryHttpMessageHandler(() => handler));
+
+        Assert.NotNull(app.Get<IAppHelper>());
+        Assert.NotNull(app.Get<IAppAssistant>());
+        Assert.NotNull(app.Get<IFakeHelper>());
+        Assert.NotNull(app.Get<IUniqueIdHelper>());
+        Assert.NotNull(app.Get<ILookupFilterHelper>());
+        Assert.NotNull(app.Get<IWordHelper>());
+        Assert.NotNull(app.Get<RemoteServiceTokenHandler>());
+
+        // The "yq" client retries a transient 503 and asks for JSON.
+        var client = app.Get<IHttpClientService>();
+        Assert.Equal("body", await client.SendGetAsync("http://127.0.0.1:9/ping"));
+        Assert.Equal(2, handler.Calls);
+        Assert.Contains("application/json", client.GetHttpClient(null).DefaultRequestHeaders.Accept.ToString());
+
+        // EncryptionConverter's functions go through the application's encryption service.
+        var encryption = app.Get<IStringEncryptionService>();
+        var cipher = EncryptionConverter.EncryptFunc("secret");
+        Assert.NotEqual("secret", cipher);
+        Assert.Equal("secret", encryption.Decrypt(cipher));
+        Assert.Equal("secret", EncryptionConverter.DecryptFunc(encryption.Encrypt("secret")));
+        Assert.Equal("", EncryptionConverter.EncryptFunc(""));
+    }
+
+    [Fact]
+    public void J2_base_texts_come_from_the_embedded_json()
+    {
+        using var app = TestApp.Create();
+        var localizer = app.Get<IAppHelper>().BaseStringLocalizer();
+
+        Assert.Equal("超时", localizer["timeout"].Value);
+        var missing = localizer["no-such-key"];
+        Assert.True(missing.ResourceNotFound);
+        Assert.Equal("no-such-key", missing.Value);
+    }
+}
