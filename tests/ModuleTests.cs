@@ -2,6 +2,7 @@ using System.Net;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Localization;
 using Volo.Abp.Security.Encryption;
+using Volo.Abp.Settings;
 
 namespace Oblalix.Web.Foundation.Tests;
 
@@ -58,5 +59,26 @@ public class ModuleTests
         var missing = localizer["no-such-key"];
         Assert.True(missing.ResourceNotFound);
         Assert.Equal("no-such-key", missing.Value);
+    }
+
+    [Fact]
+    public async Task J35_setting_defaults_are_defined()
+    {
+        using var app = TestApp.Create();
+        var definitions = app.Get<ISettingDefinitionManager>();
+
+        Assert.Equal("示例培训管理系统", (await definitions.GetAsync(AppInformationSettingNames.AppTitle)).DefaultValue);
+        Assert.Equal("", (await definitions.GetAsync(AppInformationSettingNames.HomeTitle)).DefaultValue);
+        Assert.Equal("Default", (await definitions.GetAsync(GridStyleSettingNames.TableSize)).DefaultValue);
+        Assert.Equal("true", (await definitions.GetAsync(GridStyleSettingNames.Bordered)).DefaultValue);
+
+        var pagination = await definitions.GetAsync(GridStyleSettingNames.PaginationPosition);
+        Assert.Equal("bottomRight", pagination.DefaultValue);
+        Assert.True(pagination.IsVisibleToClients);
+        Assert.Equal(new[] { "D", "C", "G", "T" }, pagination.Providers);
+
+        var menu = await definitions.GetAsync(MenuDisplaySettingNames.Mode);
+        Assert.Equal(nameof(MenuDisplayMode.LeftSide), menu.DefaultValue);
+        Assert.Equal(new[] { "D", "C", "G", "T" }, menu.Providers);
     }
 }
