@@ -49,11 +49,12 @@ public class RemoteServiceTokenHandler : DelegatingHandler, ITransientDependency
         if (!string.IsNullOrWhiteSpace(authorization)
             && authorization.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase))
         {
-            // A Bearer header already set on the outgoing request is kept; the incoming one is
-            // copied only when none is present.
+            // A Bearer header already set on the outgoing request is kept; otherwise the incoming
+            // one takes the place of any other Authorization value.
             if (request.Headers.Authorization is null
                 || request.Headers.Authorization.Scheme != "Bearer")
             {
+                request.Headers.Remove("Authorization");
                 request.Headers.TryAddWithoutValidation("Authorization", authorization);
             }
         }
