@@ -223,7 +223,6 @@ namespace Oblalix.Net.Core
             }
 
             WriteRows(workbook, sheet, table, rowIndex, 0);
-            SetColumnWidths(sheet, table, isCaptionWritten);
             return await SaveAsync(workbook, filePath);
         }
 
@@ -563,30 +562,6 @@ namespace Oblalix.Net.Core
             {
                 sheet.AddMergedRegion(new CellRangeAddress(row, row, firstColumn, lastColumn));
             }
-        }
-
-        /// <summary>
-        /// 按列标题和数据的最长文本设置列宽（中文按两个字符计，最多60个字符）
-        /// </summary>
-        private static void SetColumnWidths(ISheet sheet, DataTable table, bool isCaptionWritten)
-        {
-            for (var c = 0; c < table.Columns.Count; c++)
-            {
-                var column = table.Columns[c];
-                var width = TextWidth(isCaptionWritten ? column.Caption : column.ColumnName);
-                var isDate = column.DataType == typeof(DateTime);
-                foreach (DataRow row in table.Rows)
-                {
-                    width = Math.Max(width, isDate ? 19 : TextWidth(Convert.ToString(row[c], CultureInfo.InvariantCulture)));
-                }
-
-                sheet.SetColumnWidth(c, Math.Min(Math.Max(width, 8) + 2, 60) * 256);
-            }
-        }
-
-        private static int TextWidth(string text)
-        {
-            return string.IsNullOrEmpty(text) ? 0 : text.Sum(ch => ch > 255 ? 2 : 1);
         }
 
         /// <summary>
