@@ -25,27 +25,11 @@ public class DataFilter : IDataFilter
         var state = GetState(filterType);
         var previous = state.Value;
         state.Value = enabled;
-        return new RestoreScope(() => state.Value = previous);
+        return new DisposeAction(() => state.Value = previous);
     }
 
     private AsyncLocal<bool?> GetState(Type filterType)
     {
         return _states.GetOrAdd(filterType, _ => new AsyncLocal<bool?>());
-    }
-
-    private sealed class RestoreScope : IDisposable
-    {
-        private Action _restore;
-
-        public RestoreScope(Action restore)
-        {
-            _restore = restore;
-        }
-
-        public void Dispose()
-        {
-            _restore?.Invoke();
-            _restore = null;
-        }
     }
 }

@@ -14,22 +14,6 @@ public class CurrentTenant : ICurrentTenant
     {
         var previous = Current.Value;
         Current.Value = id;
-        return new ChangeScope(() => Current.Value = previous);
-    }
-
-    private sealed class ChangeScope : IDisposable
-    {
-        private Action _restore;
-
-        public ChangeScope(Action restore)
-        {
-            _restore = restore;
-        }
-
-        public void Dispose()
-        {
-            _restore?.Invoke();
-            _restore = null;
-        }
+        return new DisposeAction(() => Current.Value = previous);
     }
 }
