@@ -225,9 +225,9 @@ namespace Oblalix.Web.Foundation
                         return;
                     }
 
-                    // Numeric cells arrive as double, so Convert.ChangeType rounds for integer
-                    // targets (2.5 to 2 under banker's rounding) and fails for types such as
-                    // DateTime or enums that double cannot convert to.
+                    // Date-formatted cells arrive as DateTime, other numeric cells as double, so
+                    // Convert.ChangeType rounds for integer targets (2.5 to 2 under banker's
+                    // rounding) and fails for types such as enums that double cannot convert to.
                     object convertedValue = Convert.ChangeType(value, targetType);
                     propertyInfo.SetValue(item, convertedValue);
                 }
@@ -243,7 +243,7 @@ namespace Oblalix.Web.Foundation
         /// </summary>
         /// <param name="cell">The Excel cell to extract the value from.</param>
         /// <param name="cellType">The type of the Excel cell. If null, uses the cell's actual CellType property.</param>
-        /// <returns>An object representing the raw value of the cell (e.g., string, double, bool), or null if empty.</returns>
+        /// <returns>An object representing the raw value of the cell (e.g., string, double, DateTime, bool), or null if empty.</returns>
         protected virtual object? GetCellValue(ICell cell, CellType? cellType = null)
         {
             // Formula cells recurse once with the cached result type, so the stored result is read
@@ -253,7 +253,7 @@ namespace Oblalix.Web.Foundation
             return ct switch
             {
                 CellType.Boolean => cell.BooleanCellValue,
-                CellType.Numeric => cell.NumericCellValue,
+                CellType.Numeric => DateUtil.IsCellDateFormatted(cell) ? cell.DateCellValue : cell.NumericCellValue,
                 CellType.String => string.IsNullOrWhiteSpace(cell.StringCellValue) ? null : cell.StringCellValue.Trim(),
                 CellType.Formula => GetCellValue(cell, cell.CachedFormulaResultType),
                 _ => null

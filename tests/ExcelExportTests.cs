@@ -32,6 +32,12 @@ internal static class ExcelFiles
                     case null: break;
                     case string s: row.CreateCell(c).SetCellValue(s); break;
                     case bool b: row.CreateCell(c).SetCellValue(b); break;
+                    case DateTime d:
+                        var cell = row.CreateCell(c);
+                        cell.SetCellValue(d);
+                        cell.CellStyle = sheet.Workbook.CreateCellStyle();
+                        cell.CellStyle.DataFormat = sheet.Workbook.CreateDataFormat().GetFormat("yyyy-MM-dd");
+                        break;
                     case var n: row.CreateCell(c).SetCellValue(Convert.ToDouble(n)); break;
                 }
             }

@@ -15,6 +15,7 @@ public class ExcelHelperTests
         [Display(Name = "年龄")] public int Age { get; set; }
         [Display(Name = "分数")] public int? Score { get; set; } = 1;
         [Display(Name = "在职")] public bool Active { get; set; }
+        [Display(Name = "入职日期")] public DateTime? Joined { get; set; }
     }
 
     public class Line
@@ -64,8 +65,8 @@ public class ExcelHelperTests
     public void J27_rows_become_items_by_display_names()
     {
         var bytes = ExcelFiles.Xlsx(
-            new object[] { "姓名", "年龄", "备注", " 分数 ", "在职" },
-            new object[] { "张三", 30, "x", 88, true },
+            new object[] { "姓名", "年龄", "备注", " 分数 ", "在职", "入职日期" },
+            new object[] { "张三", 30, "x", 88, true, new DateTime(2020, 3, 1) },
             null,
             new object[] { " 李四 ", 41.0, "y", "", false });
 
@@ -74,6 +75,7 @@ public class ExcelHelperTests
         Assert.Equal(2, items.Count);
         Assert.Equal(("张三", 30, (int?)88, true), (items[0].Name, items[0].Age, items[0].Score, items[0].Active));
         Assert.Equal(("李四", 41, (int?)null, false), (items[1].Name, items[1].Age, items[1].Score, items[1].Active));
+        Assert.Equal((new DateTime(2020, 3, 1), (DateTime?)null), (items[0].Joined, items[1].Joined));
     }
 
     [Fact]
