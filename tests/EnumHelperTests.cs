@@ -21,13 +21,6 @@ public class EnumHelperTests
         Write = 2,
     }
 
-    // Used only with fallbackToName: false, because the Telvarel cache is keyed by type alone.
-    private enum Level
-    {
-        [Description("低")] Low = 1,
-        High = 2,
-    }
-
     [Fact]
     public void J20_enum_descriptions_and_dictionaries()
     {
@@ -44,8 +37,8 @@ public class EnumHelperTests
         Assert.Null(TelvarelEnumHelper.GetDescription<Color>((int?)null));
         Assert.Null(TelvarelEnumHelper.GetDescription<Color>(99));
         Assert.Equal(new Dictionary<int, string> { [1] = "红", [2] = "Green", [3] = "Blue" }, TelvarelEnumHelper.GetDescriptionDictionary<Color>());
-        Assert.Null(TelvarelEnumHelper.GetDescription(Level.High, fallbackToName: false));
-        Assert.Equal("低", TelvarelEnumHelper.GetDescription(Level.Low, fallbackToName: false));
+        Assert.Equal(new Dictionary<int, string> { [1] = "红", [2] = null, [3] = null }, TelvarelEnumHelper.GetDescriptionDictionary<Color>(false));
+        Assert.Null(TelvarelEnumHelper.GetDescription(Color.Green, fallbackToName: false));
 
         Assert.Equal("红", CommonHelper.GetEnumDescriptionName<Color>(1));
         Assert.Equal("Green", CommonHelper.GetEnumDescriptionName<Color>(2));

@@ -17,6 +17,11 @@ public static class EnumHelper
     /// </summary>
     public static readonly ConcurrentDictionary<Type, Dictionary<int, string>> DescriptionKVDict = [];
 
+    /// <summary>
+    /// 字典缓存（空描述不用名称替换）
+    /// </summary>
+    private static readonly ConcurrentDictionary<Type, Dictionary<int, string>> DescriptionKVDictWithoutFallback = [];
+
     #region 获取值对描述
     /// <summary>
     /// 根据一个enum类型获取该类型中每个值对应的说明文字
@@ -67,7 +72,7 @@ public static class EnumHelper
     public static string? GetDescription<TValue>(int value, bool fallbackToName = true) where TValue : Enum
     {
         // Null for an undefined value, and also when the description is blank and fallbackToName
-        // was false.
+        // is false.
         if (!GetOrInitDescriptionKV<TValue>(fallbackToName).TryGetValue(value, out var desc))
             return null;
         return desc;
@@ -81,10 +86,10 @@ public static class EnumHelper
     /// <returns></returns>
     private static Dictionary<int, string> GetOrInitDescriptionKV<TValue>(bool fallbackToName) where TValue : Enum
     {
-        // Keyed by type alone, so the first call for a type fixes fallbackToName for all later
-        // calls. The factory may run twice under concurrency, and one result wins. If Add throws
-        // on duplicate values, nothing is cached and every call throws again.
-        return DescriptionKVDict.GetOrAdd(typeof(TValue), type =>
+        // One cache per fallbackToName value, each keyed by type. The factory may run twice under
+        // concurrency, and one result wins. If Add throws on duplicate values, nothing is cached
+        // and every call throws again.
+        return (fallbackToName ? DescriptionKVDict : DescriptionKVDictWithoutFallback).GetOrAdd(typeof(TValue), type =>
         {
             var kvs = new Dictionary<int, string>();
             var fieldInfos = type.GetFields().Where(x => x.FieldType.IsEnum).ToArray();//这里还是GetFields方法反射性能最好
