@@ -115,6 +115,9 @@ namespace Oblalix.Web.Foundation
                 }
             }
 
+            if (input is IKeywordLookup keywordLookup && keywordLookup.Predicate.IsNullOrWhiteSpace() == false)
+                query = query.Where(keywordLookup.Predicate.Trim());
+
             var totalCount = await AsyncExecuter.CountAsync(query);
             List<TGetListOutputDto> dtos = [];
             if (totalCount > 0)

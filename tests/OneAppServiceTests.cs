@@ -35,9 +35,10 @@ public class OneAppServiceTests
         Assert.Equal(3, page.TotalCount);
         Assert.Equal(["D", "B"], page.Items.Select(b => b.Name));
 
-        var second = await quick.GetListAsync(new KeywordLookup { PageIndex = 2, PageSize = 2, Sorting = "Name" });
-        Assert.Equal(6, second.TotalCount);
-        Assert.Equal(["C", "D"], second.Items.Select(b => b.Name));
+        // KeywordLookup's own Predicate applies too: B to F cost more than 10, the second page by name is D, E.
+        var second = await quick.GetListAsync(new KeywordLookup { PageIndex = 2, PageSize = 2, Sorting = "Name", Predicate = " Price > 10 " });
+        Assert.Equal(5, second.TotalCount);
+        Assert.Equal(["D", "E"], second.Items.Select(b => b.Name));
 
         Assert.Equal(6, (await quick.GetListNopagedAsync()).Count);
         Assert.Equal("B", (await books.GetAsync(seed[1].Id)).Name);
