@@ -67,13 +67,25 @@ public class OneAppServiceTests
         Assert.Equal(2, await quick.UpdateManyListAsync(rest.Skip(2)));
         Assert.All(await books.GetListNopagedAsync(), b => Assert.True(b.Price > 100));
 
-        var ran = false;
-        await books.RunInTransactionAsync(() => { ran = true; return Task.CompletedTask; });
-        Assert.True(ran);
-        var error = await Assert.ThrowsAsync<UserFriendlyException>(
-            () => books.RunInTransactionAsync(() => throw new InvalidOperationException("boom")));
+        // A successful action's writes stay; a failing action's inserts, updates and hard and soft deletes are undone.
+        await books.RunInTransactionAsync(() => books.CreateManyItemAsync([new BookCreateDto { Name = "Kept" }]));
+        var before = (await books.GetListNopagedAsync()).Select(b => (b.Name, b.Price)).Order().ToList();
+        var error = await Assert.ThrowsAsync<UserFriendlyException>(() => books.RunInTransactionAsync(async () =>
+        {
+            await books.CreateManyItemAsync([new BookCreateDto { Name = "Lost" }]);
+            var all = await books.GetListNopagedAsync();
+            // F (priced) is deleted for good, Kept (free) softly.
+            Assert.Equal(2, await books.DeleteManyAsync(all.Where(b => b.Name is "F" or "Kept").Select(b => b.Id)));
+            var rest = all.Where(b => b.Name is "A" or "E").ToList();
+            rest.ForEach(b => b.Price = 0);
+            await books.UpdateManyOutputAsync(rest);
+            Assert.Equal(["A", "A", "E", "Lost"], (await books.GetListNopagedAsync()).Where(b => b.Price == 0).Select(b => b.Name).Order());
+            throw new InvalidOperationException("boom");
+        }));
         Assert.Equal("50520008", error.Code);
         Assert.Contains("boom", error.Message);
+        Assert.Equal(before, (await books.GetListNopagedAsync()).Select(b => (b.Name, b.Price)).Order());
+        Assert.Contains("Kept", before.Select(b => b.Name));
     }
 
     [Fact]

@@ -2,17 +2,16 @@
 namespace Volo.Abp.Uow;
 
 /// <summary>
-/// A unit of work; it records whether it was completed, rolled back and disposed.
+/// A unit of work; a rollback undoes the writes recorded with <see cref="OnRollback"/>.
 /// </summary>
 public interface IUnitOfWork : IDisposable
 {
     AbpUnitOfWorkOptions Options { get; }
 
-    bool IsCompleted { get; }
-
-    bool IsRolledBack { get; }
-
-    bool IsDisposed { get; }
+    /// <summary>
+    /// Records how to undo a write; a rollback runs these in reverse order, a completion drops them.
+    /// </summary>
+    void OnRollback(Action undo);
 
     Task CompleteAsync(CancellationToken cancellationToken = default);
 

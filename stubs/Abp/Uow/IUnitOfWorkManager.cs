@@ -7,6 +7,11 @@ namespace Volo.Abp.Uow;
 public interface IUnitOfWorkManager
 {
     /// <summary>
+    /// The unit of work begun last in this async flow and not yet disposed, or null.
+    /// </summary>
+    IUnitOfWork Current { get; }
+
+    /// <summary>
     /// Starts a unit of work with the given options.
     /// </summary>
     IUnitOfWork Begin(AbpUnitOfWorkOptions options, bool requiresNew = false);

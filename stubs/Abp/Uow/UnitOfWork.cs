@@ -1,43 +1,46 @@
-// Stand-in for the ABP package Volo.Abp.Uow, which is not served here: a plain unit of work that records what happened to it.
+// Stand-in for the ABP package Volo.Abp.Uow, which is not served here: a plain unit of work that undoes its recorded writes on rollback.
 namespace Volo.Abp.Uow;
 
 /// <summary>
-/// Records completion, rollback and disposal; there is no database transaction behind it.
+/// Keeps the undo actions of the writes made while it is current; there is no database transaction behind it.
 /// </summary>
 public class UnitOfWork : IUnitOfWork
 {
+    private readonly List<Action> _undoActions = new();
+    private readonly Action _onDisposed;
+
     public AbpUnitOfWorkOptions Options { get; }
 
-    public bool IsCompleted { get; private set; }
-
-    public bool IsRolledBack { get; private set; }
-
-    public bool IsDisposed { get; private set; }
-
-    public UnitOfWork(AbpUnitOfWorkOptions options)
+    public UnitOfWork(AbpUnitOfWorkOptions options, Action onDisposed = null)
     {
         Options = options ?? new AbpUnitOfWorkOptions();
+        _onDisposed = onDisposed;
+    }
+
+    public void OnRollback(Action undo)
+    {
+        _undoActions.Add(undo);
     }
 
     public Task CompleteAsync(CancellationToken cancellationToken = default)
     {
-        if (IsRolledBack || IsDisposed)
-        {
-            throw new InvalidOperationException("A unit of work that was rolled back or disposed cannot be completed.");
-        }
-
-        IsCompleted = true;
+        _undoActions.Clear();
         return Task.CompletedTask;
     }
 
     public Task RollbackAsync(CancellationToken cancellationToken = default)
     {
-        IsRolledBack = true;
+        for (var i = _undoActions.Count - 1; i >= 0; i--)
+        {
+            _undoActions[i]();
+        }
+
+        _undoActions.Clear();
         return Task.CompletedTask;
     }
 
     public void Dispose()
     {
-        IsDisposed = true;
+        _onDisposed?.Invoke();
     }
 }

@@ -2,12 +2,20 @@
 namespace Volo.Abp.Uow;
 
 /// <summary>
-/// Starts a new plain unit of work on every Begin, whatever requiresNew says.
+/// Starts a new plain unit of work on every Begin, whatever requiresNew says, and keeps it as the
+/// current one of the async flow until it is disposed.
 /// </summary>
 public class UnitOfWorkManager : IUnitOfWorkManager
 {
+    private readonly AsyncLocal<IUnitOfWork> _current = new();
+
+    public IUnitOfWork Current => _current.Value;
+
     public IUnitOfWork Begin(AbpUnitOfWorkOptions options, bool requiresNew = false)
     {
-        return new UnitOfWork(options);
+        var previous = _current.Value;
+        var unitOfWork = new UnitOfWork(options, () => _current.Value = previous);
+        _current.Value = unitOfWork;
+        return unitOfWork;
     }
 }

@@ -1,7 +1,9 @@
 // Stand-in for ABP's Entity Framework Core repository (package Volo.Abp.EntityFrameworkCore), which is not served here: keeps the entities of one type in memory.
 using Volo.Abp.Data;
 using Volo.Abp.Domain.Entities;
+using Volo.Abp.Domain.Entities.Auditing;
 using Volo.Abp.MultiTenancy;
+using Volo.Abp.Uow;
 
 namespace Volo.Abp.Domain.Repositories;
 
@@ -9,6 +11,7 @@ namespace Volo.Abp.Domain.Repositories;
 /// Keeps entities in a list for the repository's lifetime (register it as a singleton).
 /// ISoftDelete entities marked deleted are hidden while the ISoftDelete filter is on;
 /// IMultiTenant entities of other tenants are hidden while the IMultiTenant filter is on.
+/// Writes made while a transactional unit of work is current are undone when that unit rolls back.
 /// </summary>
 public class InMemoryRepository<TEntity, TKey> : IRepository<TEntity, TKey>
     where TEntity : class, IEntity<TKey>
@@ -20,10 +23,13 @@ public class InMemoryRepository<TEntity, TKey> : IRepository<TEntity, TKey>
 
     protected ICurrentTenant CurrentTenant { get; }
 
-    public InMemoryRepository(IDataFilter dataFilter, ICurrentTenant currentTenant)
+    protected IUnitOfWorkManager UnitOfWorkManager { get; }
+
+    public InMemoryRepository(IDataFilter dataFilter, ICurrentTenant currentTenant, IUnitOfWorkManager unitOfWorkManager)
     {
         DataFilter = dataFilter;
         CurrentTenant = currentTenant;
+        UnitOfWorkManager = unitOfWorkManager;
     }
 
     public Task<IQueryable<TEntity>> GetQueryableAsync()
@@ -76,7 +82,9 @@ public class InMemoryRepository<TEntity, TKey> : IRepository<TEntity, TKey>
                     throw new EntityNotFoundException(typeof(TEntity), entity.Id);
                 }
 
+                var old = _entities[index];
                 _entities[index] = entity;
+                OnRollback(() => _entities[_entities.IndexOf(entity)] = old);
             }
         }
 
@@ -145,6 +153,7 @@ public class InMemoryRepository<TEntity, TKey> : IRepository<TEntity, TKey>
         }
 
         _entities.Add(entity);
+        OnRollback(() => _entities.Remove(entity));
     }
 
     private void Delete(TEntity entity, bool soft)
@@ -156,15 +165,40 @@ public class InMemoryRepository<TEntity, TKey> : IRepository<TEntity, TKey>
             return;
         }
 
+        var stored = _entities[index];
         if (soft && entity is ISoftDelete)
         {
-            var stored = _entities[index];
+            var wasDeleted = ((ISoftDelete)stored).IsDeleted;
+            var deletionTime = (stored as FullAuditedAggregateRoot<TKey>)?.DeletionTime;
             EntityKeys.TrySetProperty(stored, nameof(ISoftDelete.IsDeleted), true);
             EntityKeys.TrySetProperty(stored, "DeletionTime", (DateTime?)DateTime.Now);
+            OnRollback(() =>
+            {
+                EntityKeys.TrySetProperty(stored, nameof(ISoftDelete.IsDeleted), wasDeleted);
+                EntityKeys.TrySetProperty(stored, "DeletionTime", deletionTime);
+            });
             return;
         }
 
         _entities.RemoveAt(index);
+        OnRollback(() => _entities.Insert(index, stored));
+    }
+
+    /// <summary>
+    /// Has the current transactional unit of work, if any, run the undo (under the lock) on rollback.
+    /// </summary>
+    private void OnRollback(Action undo)
+    {
+        if (UnitOfWorkManager.Current is { Options.IsTransactional: true } unitOfWork)
+        {
+            unitOfWork.OnRollback(() =>
+            {
+                lock (_lock)
+                {
+                    undo();
+                }
+            });
+        }
     }
 
     private int IndexOf(TKey id)
