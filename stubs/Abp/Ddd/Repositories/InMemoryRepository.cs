@@ -11,7 +11,8 @@ namespace Volo.Abp.Domain.Repositories;
 /// Keeps entities in a list for the repository's lifetime (register it as a singleton).
 /// ISoftDelete entities marked deleted are hidden while the ISoftDelete filter is on;
 /// IMultiTenant entities of other tenants are hidden while the IMultiTenant filter is on.
-/// Writes made while a transactional unit of work is current are undone when that unit rolls back.
+/// An unset CreationTime is set on insert. Writes made while a transactional unit of work is
+/// current are undone when that unit rolls back.
 /// </summary>
 public class InMemoryRepository<TEntity, TKey> : IRepository<TEntity, TKey>
     where TEntity : class, IEntity<TKey>
@@ -150,6 +151,11 @@ public class InMemoryRepository<TEntity, TKey> : IRepository<TEntity, TKey>
         if (IndexOf(entity.Id) >= 0)
         {
             throw new InvalidOperationException($"An entity of type {typeof(TEntity).Name} with id {entity.Id} already exists.");
+        }
+
+        if (entity is FullAuditedAggregateRoot<TKey> audited && audited.CreationTime == default)
+        {
+            audited.CreationTime = DateTime.Now;
         }
 
         _entities.Add(entity);
