@@ -27,11 +27,6 @@ public class SettingDefinitionManager : ISettingDefinitionManager
         return Task.FromResult(_definitions.Value.GetValueOrDefault(name));
     }
 
-    public Task<IReadOnlyList<SettingDefinition>> GetAllAsync()
-    {
-        return Task.FromResult<IReadOnlyList<SettingDefinition>>(_definitions.Value.Values.ToList());
-    }
-
     private static Dictionary<string, SettingDefinition> CreateDefinitions(AbpSettingOptions options,
         IServiceProvider serviceProvider)
     {
