@@ -147,11 +147,11 @@ namespace Oblalix.Web.Foundation
             for (int col = 0; col < headRow.LastCellNum; col++)
             {
                 var cell = headRow.GetCell(col);
-                // StringCellValue assumes a text header cell; numeric or other header cells may
-                // make NPOI throw here instead of being skipped.
-                if (cell != null && !string.IsNullOrWhiteSpace(cell.StringCellValue))
+                // Header cells of any type are read as text, so a numeric caption such as a year
+                // is matched like any other instead of making NPOI throw.
+                string headerText = cell == null ? null : GetCellValue(cell)?.ToString();
+                if (!string.IsNullOrWhiteSpace(headerText))
                 {
-                    string headerText = cell.StringCellValue.Trim();
                     if (propertySetterDict.TryGetValue(headerText, out var setter))
                     {
                         // If two header columns share a caption, both columns map to the same
@@ -227,8 +227,10 @@ namespace Oblalix.Web.Foundation
 
                     // Date-formatted cells arrive as DateTime, other numeric cells as double, so
                     // Convert.ChangeType rounds for integer targets (2.5 to 2 under banker's
-                    // rounding) and fails for types such as enums that double cannot convert to.
-                    object convertedValue = Convert.ChangeType(value, targetType);
+                    // rounding); an enum takes the value converted to its underlying type.
+                    object convertedValue = targetType.IsEnum
+                        ? Enum.ToObject(targetType, Convert.ChangeType(value, Enum.GetUnderlyingType(targetType)))
+                        : Convert.ChangeType(value, targetType);
                     propertyInfo.SetValue(item, convertedValue);
                 }
                 catch (Exception ex)

@@ -16,6 +16,7 @@ public class ExcelHelperTests
         [Display(Name = "分数")] public int? Score { get; set; } = 1;
         [Display(Name = "在职")] public bool Active { get; set; }
         [Display(Name = "入职日期")] public DateTime? Joined { get; set; }
+        [Display(Name = "级别")] public ExcelExportTests.Level Level { get; set; }
     }
 
     public class Line
@@ -65,8 +66,8 @@ public class ExcelHelperTests
     public void J27_rows_become_items_by_display_names()
     {
         var bytes = ExcelFiles.Xlsx(
-            new object[] { "姓名", "年龄", "备注", " 分数 ", "在职", "入职日期" },
-            new object[] { "张三", 30, "x", 88, true, new DateTime(2020, 3, 1) },
+            new object[] { "姓名", "年龄", "备注", " 分数 ", "在职", "入职日期", "级别" },
+            new object[] { "张三", 30, "x", 88, true, new DateTime(2020, 3, 1), 1 },
             null,
             new object[] { " 李四 ", 41.0, "y", "", false });
 
@@ -76,6 +77,7 @@ public class ExcelHelperTests
         Assert.Equal(("张三", 30, (int?)88, true), (items[0].Name, items[0].Age, items[0].Score, items[0].Active));
         Assert.Equal(("李四", 41, (int?)null, false), (items[1].Name, items[1].Age, items[1].Score, items[1].Active));
         Assert.Equal((new DateTime(2020, 3, 1), (DateTime?)null), (items[0].Joined, items[1].Joined));
+        Assert.Equal((ExcelExportTests.Level.High, ExcelExportTests.Level.Low), (items[0].Level, items[1].Level));
     }
 
     [Fact]
