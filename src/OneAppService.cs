@@ -101,6 +101,7 @@ namespace Oblalix.Web.Foundation
         [RemoteService(isEnabled: false)]
         public override async Task<PagedResultDto<TGetListOutputDto>> GetListAsync(TGetListInput input)
         {
+            await CheckGetListPolicyAsync();
             var query = await this.Repository.GetQueryableAsync();
             if (input is IKeywordLookupInput keywordLookupInput)
             {
@@ -331,6 +332,7 @@ namespace Oblalix.Web.Foundation
         [RemoteService(isEnabled: true)]
         public virtual async Task<int> CreateManyItemAsync(IEnumerable<TCreateInput> createInputs)
         {
+            await CheckCreatePolicyAsync();
             var entities = ObjectMapper.Map<IEnumerable<TCreateInput>, IEnumerable<TEntity>>(createInputs);
 
             if (CurrentTenant?.Id != null)
@@ -353,6 +355,7 @@ namespace Oblalix.Web.Foundation
         [RemoteService(isEnabled: true)]
         public virtual async Task<int> CreateManyDataAsync(IEnumerable<TGetOutputDto> createInputs)
         {
+            await CheckCreatePolicyAsync();
             var entities = ObjectMapper.Map<IEnumerable<TGetOutputDto>, IEnumerable<TEntity>>(createInputs);
 
             if (CurrentTenant?.Id != null)
@@ -519,12 +522,22 @@ namespace Oblalix.Web.Foundation
         /// <summary>
         /// 从Excel导入数据
         /// </summary>
+        /// <param name="filePath">A file inside the data folder that DownloadExcelAsync writes to, absolute or relative to it</param>
         [RemoteService(isEnabled: true)]
         public async virtual Task<bool> ImportExcelAsync(string filePath)
         {
+            await CheckCreatePolicyAsync();
             if (string.IsNullOrWhiteSpace(filePath))
             {
                 throw new UserFriendlyException("文件路径不能为空");
+            }
+
+            var dataFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            var baseFolder = Path.GetFullPath(string.IsNullOrEmpty(dataFolder) ? Directory.GetCurrentDirectory() : dataFolder);
+            filePath = Path.GetFullPath(Path.Combine(baseFolder, filePath));
+            if (!filePath.StartsWith(Path.TrimEndingDirectorySeparator(baseFolder) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+            {
+                throw new UserFriendlyException("文件路径无效");
             }
 
             try

@@ -72,6 +72,7 @@ public abstract class PureAppService<TEntity, TEntityDto, TKey> : CrudAppService
     [RemoteService(IsEnabled = true, IsMetadataEnabled = true)]
     public virtual async Task<int> CreateManyItemAsync(IEnumerable<TEntityDto> createInputs)
     {
+        await CheckCreatePolicyAsync();
         var entities = ObjectMapper.Map<IEnumerable<TEntityDto>, List<TEntity>>(createInputs ?? []);
         entities ??= [];
         if (entities.Count == 0)

@@ -38,15 +38,20 @@ public class OneAppServiceExcelTests
         await Assert.ThrowsAsync<UserFriendlyException>(() => books.DownloadExcelAsync(input, "../x.xlsx"));
         await Assert.ThrowsAsync<UserFriendlyException>(() => books.DownloadExcelAsync(input, Path.Combine(home.Path, "x.xlsx")));
 
-        var file = Path.Combine(home.Path, "import.xlsx");
-        await File.WriteAllBytesAsync(file, ExcelFiles.Xlsx(
+        // Only files inside the data folder are imported; a name is taken relative to it.
+        var import = ExcelFiles.Xlsx(
             new object[] { "Name", "Price", "Active" },
             new object[] { "D", 40, true },
-            new object[] { "E", 50, false }));
+            new object[] { "E", 50, false });
+        await File.WriteAllBytesAsync(Path.Combine(home.Path, "import.xlsx"), import);
+        await File.WriteAllBytesAsync(Path.Combine(dataFolder, "import.xlsx"), import);
+        await Assert.ThrowsAsync<UserFriendlyException>(() => books.ImportExcelAsync(Path.Combine(home.Path, "import.xlsx")));
+        await Assert.ThrowsAsync<UserFriendlyException>(() => books.ImportExcelAsync("../../import.xlsx"));
+        Assert.Equal(3, (await books.GetListAsync(new KeywordLookupInput())).TotalCount);
         var tenantId = Guid.NewGuid();
         using (app.Get<ICurrentTenant>().Change(tenantId))
         {
-            Assert.True(await books.ImportExcelAsync(file));
+            Assert.True(await books.ImportExcelAsync("import.xlsx"));
             var imported = (await books.GetListAsync(new KeywordLookupInput { Sorting = "Name" })).Items;
             Assert.Equal(new[] { "D", "E" }, imported.Select(b => b.Name));
             Assert.Equal(new[] { 40, 50 }, imported.Select(b => b.Price));
@@ -62,43 +67,58 @@ public class OneAppServiceExcelTests
     [Fact]
     public async Task Import_matches_display_names_keeps_given_unique_ids_skips_blank_rows_and_reports_bad_cells()
     {
+        using var home = new ExcelFiles.TempHome();
+        var dir = Directory.CreateDirectory(Path.Combine(home.Path, ".local", "share")).FullName;
         using var app = TestApp.Create();
         var books = app.Get<BookAppService>();
-        var dir = Directory.CreateTempSubdirectory().FullName;
-        try
-        {
-            var good = Path.Combine(dir, "good.xlsx");
-            await File.WriteAllBytesAsync(good, ExcelFiles.Xlsx(
-                new object[] { "书名", "价格", "在售", "UniqueId", "Unknown" },
-                new object[] { "F", "60", "是", "u-1", "?" },
-                new object[] { "", " ", null },
-                new object[] { "G", 70.0, "0" }));
-            Assert.True(await books.ImportExcelAsync(good));
-            var items = (await books.GetListAsync(new KeywordLookupInput { Sorting = "Name" })).Items;
-            Assert.Equal(new[] { "F", "G" }, items.Select(b => b.Name));
-            Assert.Equal(new[] { 60, 70 }, items.Select(b => b.Price));
-            Assert.Equal(new[] { true, false }, items.Select(b => b.Active));
-            Assert.Equal("u-1", items[0].UniqueId);
-            Assert.Null(items[0].TenantId);
+        var good = Path.Combine(dir, "good.xlsx");
+        await File.WriteAllBytesAsync(good, ExcelFiles.Xlsx(
+            new object[] { "书名", "价格", "在售", "UniqueId", "Unknown" },
+            new object[] { "F", "60", "是", "u-1", "?" },
+            new object[] { "", " ", null },
+            new object[] { "G", 70.0, "0" }));
+        Assert.True(await books.ImportExcelAsync(good));
+        var items = (await books.GetListAsync(new KeywordLookupInput { Sorting = "Name" })).Items;
+        Assert.Equal(new[] { "F", "G" }, items.Select(b => b.Name));
+        Assert.Equal(new[] { 60, 70 }, items.Select(b => b.Price));
+        Assert.Equal(new[] { true, false }, items.Select(b => b.Active));
+        Assert.Equal("u-1", items[0].UniqueId);
+        Assert.Null(items[0].TenantId);
 
-            var bad = Path.Combine(dir, "bad.xlsx");
-            await File.WriteAllBytesAsync(bad, ExcelFiles.Xlsx(
-                new object[] { "Name", "Price" },
-                new object[] { "H", "abc" }));
-            var error = await Assert.ThrowsAsync<UserFriendlyException>(() => books.ImportExcelAsync(bad));
-            Assert.Contains("第1行", error.Message);
-            Assert.Contains("Price", error.Message);
+        var bad = Path.Combine(dir, "bad.xlsx");
+        await File.WriteAllBytesAsync(bad, ExcelFiles.Xlsx(
+            new object[] { "Name", "Price" },
+            new object[] { "H", "abc" }));
+        var error = await Assert.ThrowsAsync<UserFriendlyException>(() => books.ImportExcelAsync(bad));
+        Assert.Contains("第1行", error.Message);
+        Assert.Contains("Price", error.Message);
 
-            var twice = Path.Combine(dir, "twice.xlsx");
-            await File.WriteAllBytesAsync(twice, ExcelFiles.Xlsx(new object[] { "Name", "Name" }, new object[] { "I", "J" }));
-            await Assert.ThrowsAsync<UserFriendlyException>(() => books.ImportExcelAsync(twice));
-            await Assert.ThrowsAsync<UserFriendlyException>(() => books.ImportExcelAsync(Path.Combine(dir, "none.xlsx")));
-            await Assert.ThrowsAsync<UserFriendlyException>(() => books.ImportExcelAsync(" "));
-            Assert.Equal(2, (await books.GetListAsync(new KeywordLookupInput())).TotalCount);
-        }
-        finally
-        {
-            Directory.Delete(dir, true);
-        }
+        var twice = Path.Combine(dir, "twice.xlsx");
+        await File.WriteAllBytesAsync(twice, ExcelFiles.Xlsx(new object[] { "Name", "Name" }, new object[] { "I", "J" }));
+        await Assert.ThrowsAsync<UserFriendlyException>(() => books.ImportExcelAsync(twice));
+        await Assert.ThrowsAsync<UserFriendlyException>(() => books.ImportExcelAsync(Path.Combine(dir, "none.xlsx")));
+        await Assert.ThrowsAsync<UserFriendlyException>(() => books.ImportExcelAsync(" "));
+        Assert.Equal(2, (await books.GetListAsync(new KeywordLookupInput())).TotalCount);
+    }
+
+    [Fact]
+    public async Task Refused_list_and_create_permissions_stop_export_import_and_bulk_create()
+    {
+        using var home = new ExcelFiles.TempHome();
+        var dataFolder = Directory.CreateDirectory(Path.Combine(home.Path, ".local", "share")).FullName;
+        await File.WriteAllBytesAsync(Path.Combine(dataFolder, "import.xlsx"), ExcelFiles.Xlsx(new object[] { "Name" }, new object[] { "X" }));
+        using var app = TestApp.Create();
+        var books = app.Get<BookAppService>();
+        var pure = app.Get<BookPureAppService>();
+        await books.CreateAsync(new BookCreateDto { Name = "A" });
+        books.Refused = pure.Refused = true;
+
+        await Assert.ThrowsAsync<UserFriendlyException>(() => books.DownloadExcelAsync(new KeywordLookupInput(), "books.xlsx"));
+        await Assert.ThrowsAsync<UnauthorizedAccessException>(() => books.ImportExcelAsync("import.xlsx"));
+        await Assert.ThrowsAsync<UnauthorizedAccessException>(() => books.CreateManyItemAsync([new BookCreateDto { Name = "B" }]));
+        await Assert.ThrowsAsync<UnauthorizedAccessException>(() => books.CreateManyDataAsync([new BookDto { Id = Guid.NewGuid(), Name = "C" }]));
+        await Assert.ThrowsAsync<UnauthorizedAccessException>(() => pure.CreateManyItemAsync([new BookDto { Id = Guid.NewGuid(), Name = "D" }]));
+
+        Assert.Equal(["A"], (await books.GetListNopagedAsync()).Select(b => b.Name));
     }
 }

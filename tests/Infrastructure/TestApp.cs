@@ -112,6 +112,13 @@ public class BookAppService : OneAppService<Book, BookDto, BookDto, Guid, Keywor
     protected override Task<bool> ShouldHardDeleteAsync(Book entity) => Task.FromResult(entity.Price > 0);
 
     public Task RunInTransactionAsync(Func<Task> action) => TryTransactionAsync(action);
+
+    /// <summary>Set by a test to refuse listing and creating, as for a caller without those permissions.</summary>
+    public bool Refused { get; set; }
+
+    protected override Task CheckGetListPolicyAsync() => Refused ? throw new UnauthorizedAccessException() : Task.CompletedTask;
+
+    protected override Task CheckCreatePolicyAsync() => Refused ? throw new UnauthorizedAccessException() : Task.CompletedTask;
 }
 
 /// <summary>The five-argument CRUD base.</summary>
@@ -127,4 +134,9 @@ public class BookPureAppService : PureAppService<Book, BookDto, Guid>
     public BookPureAppService(IRepository<Book, Guid> repository) : base(repository)
     {
     }
+
+    /// <summary>Set by a test to refuse creating.</summary>
+    public bool Refused { get; set; }
+
+    protected override Task CheckCreatePolicyAsync() => Refused ? throw new UnauthorizedAccessException() : Task.CompletedTask;
 }

@@ -33,10 +33,12 @@ public abstract class CrudAppService<TEntity, TGetOutputDto, TGetListOutputDto, 
     }
 
     /// <summary>
-    /// Counts all entities, then returns the page the input asks for, sorted as it asks.
+    /// Checks the list policy, counts all entities, then returns the page the input asks for, sorted as it asks.
     /// </summary>
     public virtual async Task<PagedResultDto<TGetListOutputDto>> GetListAsync(TGetListInput input)
     {
+        await CheckGetListPolicyAsync();
+
         var query = await ReadOnlyRepository.GetQueryableAsync();
         var totalCount = await AsyncExecuter.CountAsync(query);
 
@@ -48,10 +50,12 @@ public abstract class CrudAppService<TEntity, TGetOutputDto, TGetListOutputDto, 
     }
 
     /// <summary>
-    /// Maps the input to an entity, sets the current tenant and, for an empty Guid key, a new Guid; inserts it and returns it mapped.
+    /// Checks the create policy, maps the input to an entity, sets the current tenant and, for an empty Guid key, a new Guid; inserts it and returns it mapped.
     /// </summary>
     public virtual async Task<TGetOutputDto> CreateAsync(TCreateInput input)
     {
+        await CheckCreatePolicyAsync();
+
         var entity = ObjectMapper.Map<TCreateInput, TEntity>(input);
         TryToSetTenantId(entity);
         EntityKeys.TrySetNewGuidId(entity);
@@ -82,6 +86,24 @@ public abstract class CrudAppService<TEntity, TGetOutputDto, TGetListOutputDto, 
     protected virtual Task<TEntity> GetEntityByIdAsync(TKey id)
     {
         return Repository.GetAsync(id);
+    }
+
+    /// <summary>
+    /// A hook run before listing; no authorization is served here, so it allows everything.
+    /// A service overrides it to refuse.
+    /// </summary>
+    protected virtual Task CheckGetListPolicyAsync()
+    {
+        return Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// A hook run before creating; no authorization is served here, so it allows everything.
+    /// A service overrides it to refuse.
+    /// </summary>
+    protected virtual Task CheckCreatePolicyAsync()
+    {
+        return Task.CompletedTask;
     }
 
     /// <summary>
