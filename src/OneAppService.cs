@@ -511,6 +511,11 @@ namespace Oblalix.Web.Foundation
         [RemoteService(isEnabled: false)]
         public virtual async Task<IActionResult> DownloadExcel2022Async(TGetListInput input, string fileName, bool isColumnWritten = true)
         {
+            if (string.IsNullOrWhiteSpace(fileName))
+            {
+                fileName = typeof(TGetOutputDto).Name + "导出_" + await AppHelper.CreateUniqueIdAsync() + ".xlsx";
+            }
+
             FileContentResult? result = new FileContentResult(await DownloadExcelAsync(input, fileName, isColumnWritten), "application/ms-excel")
             {
                 FileDownloadName = fileName
