@@ -97,12 +97,12 @@ public class FillDataToExcelHelper
 		{
 			return;
 		}
-		Dictionary<string, SheetFillDataInfo> dictionary;
+		Dictionary<string, SheetFillDataInfo> sheetFillDataInfoByName;
 		// A single entry with no sheet name fills whichever sheet is active in the template.
 		if (sheetFillDataInfos.Length == 1 && string.IsNullOrWhiteSpace(sheetFillDataInfos[0].SheetName))
 		{
 			string sheetName = workbook.GetSheetName(workbook.ActiveSheetIndex);
-			dictionary = new Dictionary<string, SheetFillDataInfo>
+			sheetFillDataInfoByName = new Dictionary<string, SheetFillDataInfo>
 			{
 				[sheetName] = sheetFillDataInfos[0]
 			};
@@ -110,14 +110,14 @@ public class FillDataToExcelHelper
 		else
 		{
 			// Every entry needs a distinct, non-null sheet name here, or ToDictionary throws.
-			dictionary = sheetFillDataInfos.ToDictionary((SheetFillDataInfo x) => x.SheetName);
+			sheetFillDataInfoByName = sheetFillDataInfos.ToDictionary((SheetFillDataInfo x) => x.SheetName);
 		}
 		for (int i = 0; i < workbook.NumberOfSheets; i++)
 		{
-			ISheet sheetAt = workbook.GetSheetAt(i);
-			if (dictionary.TryGetValue(sheetAt.SheetName, out var value))
+			ISheet sheet = workbook.GetSheetAt(i);
+			if (sheetFillDataInfoByName.TryGetValue(sheet.SheetName, out var sheetFillDataInfo))
 			{
-				FillDataToSheet(sheetAt, value);
+				FillDataToSheet(sheet, sheetFillDataInfo);
 			}
 		}
 	}
@@ -128,8 +128,8 @@ public class FillDataToExcelHelper
 		{
 			throw new ArgumentOutOfRangeException("HeadRowIndex");
 		}
-		short? num = sheetFillDataInfo.SrcRowIndex;
-		if (num.HasValue && (num.Value <= 0 || num.Value > targetSheet.LastRowNum))
+		short? srcRowIndex = sheetFillDataInfo.SrcRowIndex;
+		if (srcRowIndex.HasValue && (srcRowIndex.Value <= 0 || srcRowIndex.Value > targetSheet.LastRowNum))
 		{
 			throw new ArgumentOutOfRangeException("SrcRowIndex");
 		}
@@ -146,47 +146,45 @@ public class FillDataToExcelHelper
 		// Columns map to the properties of the first item's runtime type, so all items should
 		// share that type.
 		PropertyInfo[] properties = sheetFillDataInfo.FillDatas[0].GetType().GetProperties(PropertyBindFlags);
-		Dictionary<string, PropertyInfo> dictionary = new Dictionary<string, PropertyInfo>();
-		PropertyInfo[] array = properties;
-		foreach (PropertyInfo propertyInfo in array)
+		Dictionary<string, PropertyInfo> propertyByHeadName = new Dictionary<string, PropertyInfo>();
+		foreach (PropertyInfo propertyInfo in properties)
 		{
 			if (propertyInfo.GetCustomAttribute(typeof(DisplayAttribute)) is DisplayAttribute displayAttribute)
 			{
 				string standardHeadName = GetStandardHeadName(displayAttribute.Name);
 				// The first property with a given normalised name wins.
-				if (!string.IsNullOrEmpty(standardHeadName) && !dictionary.ContainsKey(standardHeadName))
+				if (!string.IsNullOrEmpty(standardHeadName) && !propertyByHeadName.ContainsKey(standardHeadName))
 				{
-					dictionary.Add(standardHeadName, propertyInfo);
+					propertyByHeadName.Add(standardHeadName, propertyInfo);
 				}
 			}
 		}
-		IRow row = targetSheet.GetRow(sheetFillDataInfo.HeadRowIndex);
-		num = sheetFillDataInfo.SrcRowIndex;
-		IRow row2 = ((!num.HasValue) ? null : targetSheet.GetRow(sheetFillDataInfo.SrcRowIndex.Value));
-		List<ColFillDataInfo> list = new List<ColFillDataInfo>(row.LastCellNum - row.FirstCellNum);
-		for (short num2 = row.FirstCellNum; num2 < row.LastCellNum; num2++)
+		IRow headRow = targetSheet.GetRow(sheetFillDataInfo.HeadRowIndex);
+		IRow srcRow = ((!srcRowIndex.HasValue) ? null : targetSheet.GetRow(srcRowIndex.Value));
+		List<ColFillDataInfo> colFillDataInfoList = new List<ColFillDataInfo>(headRow.LastCellNum - headRow.FirstCellNum);
+		for (short colIndex = headRow.FirstCellNum; colIndex < headRow.LastCellNum; colIndex++)
 		{
-			ICell cell = row.GetCell(num2);
+			ICell cell = headRow.GetCell(colIndex);
 			if (cell == null)
 			{
 				continue;
 			}
 			ColFillDataInfo colFillDataInfo = new ColFillDataInfo
 			{
-				Index = num2,
+				Index = colIndex,
 				Head = cell
 			};
-			if (row2 != null)
+			if (srcRow != null)
 			{
-				colFillDataInfo.Src = row2.GetCell(num2);
+				colFillDataInfo.Src = srcRow.GetCell(colIndex);
 			}
 			// Throws when a header cell is not a text cell.
-			string standardHeadName2 = GetStandardHeadName(cell.StringCellValue);
-			if (dictionary.TryGetValue(standardHeadName2, out var value) && (sheetFillDataInfo.PropertyFilter == null || !sheetFillDataInfo.PropertyFilter(value)))
+			string headName = GetStandardHeadName(cell.StringCellValue);
+			if (propertyByHeadName.TryGetValue(headName, out var property) && (sheetFillDataInfo.PropertyFilter == null || !sheetFillDataInfo.PropertyFilter(property)))
 			{
-				colFillDataInfo.PropertyInfo = value;
+				colFillDataInfo.PropertyInfo = property;
 			}
-			list.Add(colFillDataInfo);
+			colFillDataInfoList.Add(colFillDataInfo);
 		}
 		if (sheetFillDataInfo.FillDatas.Length != 0)
 		{
@@ -194,26 +192,24 @@ public class FillDataToExcelHelper
 			// move row 2 to row 5.
 			targetSheet.ShiftRows(sheetFillDataInfo.StartRowIndex, targetSheet.LastRowNum, sheetFillDataInfo.FillDatas.Length, copyRowHeight: true, resetOriginalRowHeight: false);
 		}
-		ColFillDataInfo[] colFillDataInfos = list.ToArray();
-		short num3 = sheetFillDataInfo.StartRowIndex;
-		object[] fillDatas = sheetFillDataInfo.FillDatas;
-		foreach (object fillData in fillDatas)
+		ColFillDataInfo[] colFillDataInfos = colFillDataInfoList.ToArray();
+		short rowIndex = sheetFillDataInfo.StartRowIndex;
+		foreach (object fillData in sheetFillDataInfo.FillDatas)
 		{
-			IRow row3 = targetSheet.CreateRow(num3);
-			if (row2 != null)
+			IRow targetRow = targetSheet.CreateRow(rowIndex);
+			if (srcRow != null)
 			{
-				row3.Height = row2.Height;
-				row3.RowStyle = row2.RowStyle;
+				targetRow.Height = srcRow.Height;
+				targetRow.RowStyle = srcRow.RowStyle;
 			}
-			FillDataToRow(row3, colFillDataInfos, fillData);
-			num3++;
+			FillDataToRow(targetRow, colFillDataInfos, fillData);
+			rowIndex++;
 		}
 	}
 
 	protected virtual void FillDataToRow(IRow targetRow, ColFillDataInfo[] colFillDataInfos, object fillData)
 	{
-		ColFillDataInfo[] array = colFillDataInfos;
-		foreach (ColFillDataInfo colFillDataInfo in array)
+		foreach (ColFillDataInfo colFillDataInfo in colFillDataInfos)
 		{
 			ICell cell = targetRow.CreateCell(colFillDataInfo.Index);
 			if (colFillDataInfo.Src != null)
