@@ -211,10 +211,10 @@ namespace Oblalix.Web.Foundation
             var query = await Repository.GetQueryableAsync();
             query = query.Where(x => ids.Contains(x.Id));
 
-            var blocks = await AsyncExecuter.ToListAsync(query);
-            if (blocks != null)
+            var entities = await AsyncExecuter.ToListAsync(query);
+            if (entities != null)
             {
-                dtolist = await MapToGetListOutputDtosAsync(blocks);
+                dtolist = await MapToGetListOutputDtosAsync(entities);
             }
 
             return dtolist;
@@ -516,12 +516,10 @@ namespace Oblalix.Web.Foundation
                 fileName = typeof(TGetOutputDto).Name + "导出_" + await AppHelper.CreateUniqueIdAsync() + ".xlsx";
             }
 
-            FileContentResult? result = new FileContentResult(await DownloadExcelAsync(input, fileName, isColumnWritten), "application/ms-excel")
+            return new FileContentResult(await DownloadExcelAsync(input, fileName, isColumnWritten), "application/ms-excel")
             {
                 FileDownloadName = fileName
             };
-
-            return result;
         }
 
         /// <summary>
@@ -579,9 +577,8 @@ namespace Oblalix.Web.Foundation
                 {
                     dataTable.Columns.Add("TenantId");
                 }
-                foreach (var row in dataTable.Rows)
+                foreach (DataRow dataRow in dataTable.Rows)
                 {
-                    DataRow dataRow = (DataRow)row;
                     dataRow["TenantId"] = CurrentTenant.Id;
                 }
                 dataTable.AcceptChanges();
@@ -599,9 +596,8 @@ namespace Oblalix.Web.Foundation
             {
                 dataTable.Columns.Add("UniqueId");
             }
-            foreach (var row in dataTable.Rows)
+            foreach (DataRow dataRow in dataTable.Rows)
             {
-                DataRow dataRow = (DataRow)row;
                 if (dataRow["UniqueId"] == null || string.IsNullOrWhiteSpace(dataRow["UniqueId"].ToString()))
                 {
                     dataRow["UniqueId"] = await this.AppHelper.CreateUniqueIdAsync();
