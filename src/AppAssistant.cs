@@ -61,20 +61,20 @@ public class AppAssistant : IAppAssistant, ITransientDependency
         // exportNumber and featureStates are passed to the table builder unchanged. The table is
         // written to a single sheet named Sheet1.
         var dt = XmlExcelHelper.Instance.ListToDataTable<T>(collection, exportNumber, featureStates);
-        var path =
-            await XmlExcelHelper.Instance.DataTableToExcelAsync("MemoryStream", dt, "Sheet1", false, true,
+        var stream =
+            await XmlExcelHelper.Instance.DataTableToExcelAsync(XmlExcelHelper.MemoryStreamPath, dt, "Sheet1", false, true,
                 mergeHeaders, bigTitle);
-        return path.ToArray();
+        return stream.ToArray();
 
     }
     public async Task<byte[]> ListToExcelByteV2<T>(IReadOnlyList<T> collection, int? exportNumber = null,
         string bigTitle = null, List<MergeHeaderInfo> mergeHeaders = null, Dictionary<int, bool> featureStates = null)
     {
         var dt = XmlExcelHelper.Instance.ListToDataTable<T>(collection, exportNumber, featureStates);
-        var path =
-            await XmlExcelHelper.Instance.DataTableToExcelV2Async("MemoryStream", dt, "Sheet1", false, true,
+        var stream =
+            await XmlExcelHelper.Instance.DataTableToExcelV2Async(XmlExcelHelper.MemoryStreamPath, dt, "Sheet1", false, true,
                 mergeHeaders, bigTitle);
-        return path.ToArray();
+        return stream.ToArray();
 
     }
 
@@ -94,12 +94,12 @@ public class AppAssistant : IAppAssistant, ITransientDependency
         var baseDir = @"ExportTemplate";
         // The resulting path is FileSavePath/ExportTemplate/templateName. An empty templateName
         // points at the folder itself.
-        var targetDir = System.IO.Path.Combine(filePath, baseDir ?? string.Empty, templateName);
-        var path =
-            await XmlExcelHelper.Instance.DataTableToExcelTemplateAsync("MemoryStream", dt, "Sheet1"
+        var targetDir = System.IO.Path.Combine(filePath, baseDir, templateName);
+        var stream =
+            await XmlExcelHelper.Instance.DataTableToExcelTemplateAsync(XmlExcelHelper.MemoryStreamPath, dt, "Sheet1"
                 , targetDir
                 , row,column);
-        return path.ToArray();
+        return stream.ToArray();
 
     }
     public async Task<byte[]> ListToExcelByteTemplateV2<T>(IReadOnlyList<T> collection, int? exportNumber = null,Dictionary<int, bool> featureStates = null,string templateName="",int row=1,int column=1)
@@ -113,12 +113,12 @@ public class AppAssistant : IAppAssistant, ITransientDependency
         }
 
         var baseDir = @"ExportTemplate";
-        var targetDir = System.IO.Path.Combine(filePath, baseDir ?? string.Empty, templateName);
-        var path =
-            await XmlExcelHelper.Instance.DataTableToExcelTemplateV2Async("MemoryStream", dt, "Sheet1"
+        var targetDir = System.IO.Path.Combine(filePath, baseDir, templateName);
+        var stream =
+            await XmlExcelHelper.Instance.DataTableToExcelTemplateV2Async(XmlExcelHelper.MemoryStreamPath, dt, "Sheet1"
                 , targetDir
                 , row,column);
-        return path.ToArray();
+        return stream.ToArray();
     }
 
     /// <summary>
