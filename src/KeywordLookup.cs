@@ -129,8 +129,6 @@ public class KeywordLookup : PagedAndSortedResultRequestDto, IKeywordLookup
     public override string ToString()
     {
         // IsExport is not part of the key.
-        var result = $"_{Predicate}_{SkipCount}_{MaxResultCount}_{Sorting}";
-
-        return result;
+        return $"_{Predicate}_{SkipCount}_{MaxResultCount}_{Sorting}";
     }
 }

@@ -65,16 +65,16 @@ namespace Oblalix.Web.Foundation
                 {
                     return false;
                 }
-                var d = FileName.LastIndexOf('.');
+                var dotIndex = FileName.LastIndexOf('.');
                 // No dot means no extension; Extension stays empty and the file is not a picture.
-                if (d < 0)
+                if (dotIndex < 0)
                 {
                     return false;
                 }
 
                 // Keeps the dot, matching the form of ImageExtensions, and writes it back to
                 // Extension; e.g. "a.b.png" yields ".png".
-                Extension = FileName.Substring(d);
+                Extension = FileName.Substring(dotIndex);
             }
             
             // Comparison ignores case, so ".PNG" matches, but an Extension stored without its
