@@ -46,10 +46,10 @@ public class ApiCallResult
     public bool HasHttpResponse => StatusCode > 0;
 
     /// <summary>是否为超时（错误码为 timeout）。</summary>
-    public bool IsTimeout => string.Equals(ErrorCode, "timeout", StringComparison.OrdinalIgnoreCase);
+    public bool IsTimeout => string.Equals(ErrorCode, ApiCallErrorCodes.Timeout, StringComparison.OrdinalIgnoreCase);
 
     /// <summary>是否为取消（错误码为 cancelled）。</summary>
-    public bool IsCancelled => string.Equals(ErrorCode, "cancelled", StringComparison.OrdinalIgnoreCase);
+    public bool IsCancelled => string.Equals(ErrorCode, ApiCallErrorCodes.Cancelled, StringComparison.OrdinalIgnoreCase);
 
     /// <summary>构造一个成功结果。</summary>
     public static ApiCallResult Ok(string? method, string? url, int statusCode, string? body, long elapsedMs) => new()
@@ -68,7 +68,7 @@ public class ApiCallResult
         IsSuccess = false,
         StatusCode = statusCode,
         Body = body,
-        ErrorCode = "http",
+        ErrorCode = ApiCallErrorCodes.Http,
         Message = string.IsNullOrWhiteSpace(message) ? $"下游返回 HTTP {statusCode}{DescribeStatus(statusCode)}" : message,
         ElapsedMs = elapsedMs,
         Method = method,

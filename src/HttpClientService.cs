@@ -243,7 +243,7 @@ public class HttpClientService : IHttpClientService, ISingletonDependency
             stopwatch.Stop();
             _logger.LogWarning(ex, "{Method} {Url} 请求超时（{TimeoutSeconds}s）",
                 method.Method, url, timeout!.Value.TotalSeconds);
-            return ApiCallResult.Failure(method.Method, url, "timeout",
+            return ApiCallResult.Failure(method.Method, url, ApiCallErrorCodes.Timeout,
                 $"请求超时（{timeout.Value.TotalSeconds:0.#} 秒）", stopwatch.ElapsedMilliseconds, ex);
         }
         catch (OperationCanceledException ex)
@@ -251,19 +251,19 @@ public class HttpClientService : IHttpClientService, ISingletonDependency
             // HttpClient's own Timeout also lands here, because it surfaces as
             // TaskCanceledException while timeoutSource is null.
             stopwatch.Stop();
-            return ApiCallResult.Failure(method.Method, url, "cancelled", "请求已取消", stopwatch.ElapsedMilliseconds, ex);
+            return ApiCallResult.Failure(method.Method, url, ApiCallErrorCodes.Cancelled, "请求已取消", stopwatch.ElapsedMilliseconds, ex);
         }
         catch (HttpRequestException ex)
         {
             stopwatch.Stop();
             _logger.LogWarning(ex, "{Method} {Url} 网络请求失败", method.Method, url);
-            return ApiCallResult.Failure(method.Method, url, "network", ex.Message, stopwatch.ElapsedMilliseconds, ex);
+            return ApiCallResult.Failure(method.Method, url, ApiCallErrorCodes.Network, ex.Message, stopwatch.ElapsedMilliseconds, ex);
         }
         catch (Exception ex)
         {
             stopwatch.Stop();
             _logger.LogError(ex, "{Method} {Url} 请求异常", method.Method, url);
-            return ApiCallResult.Failure(method.Method, url, "unexpected", ex.Message, stopwatch.ElapsedMilliseconds, ex);
+            return ApiCallResult.Failure(method.Method, url, ApiCallErrorCodes.Unexpected, ex.Message, stopwatch.ElapsedMilliseconds, ex);
         }
     }
 
