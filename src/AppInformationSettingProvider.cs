@@ -10,11 +10,11 @@ public class AppInformationSettingProvider : SettingDefinitionProvider
         // setting is marked visible to clients.
         context.Add(
             new SettingDefinition(
-                "App.AppInformation.AppTitle",
+                AppInformationSettingNames.AppTitle,
                 "示例培训管理系统"
             ),
             new SettingDefinition(
-                "App.AppInformation.HomeTitle",
+                AppInformationSettingNames.HomeTitle,
                 ""
             )
         );

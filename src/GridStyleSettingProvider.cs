@@ -9,9 +9,9 @@ public class GridStyleSettingProvider : SettingDefinitionProvider
         // Values are stored as strings, so "true" must be parsed by readers. All are visible to
         // clients and inherited.
         context.Add(
-            new SettingDefinition("App.TableStyle.TableSize", "Default", isVisibleToClients: true, isInherited: true),
-            new SettingDefinition("App.TableStyle.Bordered", "true", isVisibleToClients: true, isInherited: true),
-            new SettingDefinition("App.TableStyle.PaginationPosition", "bottomRight", isVisibleToClients: true, isInherited: true)
+            new SettingDefinition(GridStyleSettingNames.TableSize, "Default", isVisibleToClients: true, isInherited: true),
+            new SettingDefinition(GridStyleSettingNames.Bordered, "true", isVisibleToClients: true, isInherited: true),
+            new SettingDefinition(GridStyleSettingNames.PaginationPosition, "bottomRight", isVisibleToClients: true, isInherited: true)
                 .WithProviders(DefaultValueSettingValueProvider.ProviderName,
                     ConfigurationSettingValueProvider.ProviderName, GlobalSettingValueProvider.ProviderName,
                     TenantSettingValueProvider.ProviderName)

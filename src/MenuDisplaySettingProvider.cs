@@ -10,7 +10,7 @@ public class MenuDisplaySettingProvider : SettingDefinitionProvider
         // tenant values. The default is the enum name "LeftSide".
         context.Add(
             new SettingDefinition(
-                    "App.MenuDisplay.Mode",
+                    MenuDisplaySettingNames.Mode,
                     MenuDisplayMode.LeftSide.ToString(),
                     isVisibleToClients: true,
                     isInherited: true

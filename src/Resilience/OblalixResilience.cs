@@ -50,7 +50,7 @@ public static class OblalixResilience
             // callbacks check it.
             var logger = handlerContext.ServiceProvider
                 .GetService<ILoggerFactory>()?
-                .CreateLogger("Oblalix.Web.Foundation.Resilience");
+                .CreateLogger(OblalixResilienceLog.CategoryName);
 
             var downstream = string.IsNullOrWhiteSpace(pipelineSuffix)
                 ? PipelineNamePrefix
