@@ -35,7 +35,7 @@ public class AppAssistantTests
     }
 
     [Fact]
-    public void J21_current_user_is_read_from_the_signed_in_principal()
+    public void Current_user_is_read_from_the_signed_in_principal()
     {
         using var app = TestApp.Create();
         var userId = Guid.NewGuid();
@@ -69,7 +69,7 @@ public class AppAssistantTests
     }
 
     [Fact]
-    public async Task J22_validation_messages_from_data_annotations_or_the_object_validator()
+    public async Task Validation_messages_from_data_annotations_or_the_object_validator()
     {
         using var app = TestApp.Create();
         var assistant = app.Get<IAppAssistant>();
@@ -83,7 +83,7 @@ public class AppAssistantTests
     }
 
     [Fact]
-    public void J23_chinese_and_common_date_texts_become_formatted_dates()
+    public void Chinese_and_common_date_texts_become_formatted_dates()
     {
         using var app = TestApp.Create();
         var assistant = app.Get<IAppAssistant>();
@@ -114,7 +114,7 @@ public class AppAssistantTests
     }
 
     [Fact]
-    public void J24_encrypted_properties_are_decrypted_in_one_object_and_in_a_list()
+    public void Encrypted_properties_are_decrypted_in_one_object_and_in_a_list()
     {
         using var app = TestApp.Create();
         var encryption = app.Get<IStringEncryptionService>();

@@ -9,7 +9,7 @@ public class AppHelperTests
     private static readonly int[] Weights = { 7, 9, 10, 5, 8, 4, 2, 1, 6, 3, 7, 9, 10, 5, 8, 4, 2 };
 
     [Fact]
-    public async Task J3_unique_ids_increase_and_carry_the_configured_worker_id()
+    public async Task Unique_ids_increase_and_carry_the_configured_worker_id()
     {
         using var app = TestApp.Create();
         var first = long.Parse(await app.Get<IUniqueIdHelper>().CreateUniqueIdAsync());
@@ -21,7 +21,7 @@ public class AppHelperTests
     }
 
     [Fact]
-    public async Task J4_identity_codes_are_valid_and_give_back_birth_date_and_age()
+    public async Task Identity_codes_are_valid_and_give_back_birth_date_and_age()
     {
         using var app = TestApp.Create();
         var assistant = app.Get<IAppAssistant>();
@@ -60,17 +60,17 @@ public class AppHelperTests
     }
 
     [Fact]
-    public void J5_newlines_are_replaced_after_html_encoding_and_caller_name_is_returned()
+    public void Newlines_are_replaced_after_html_encoding_and_caller_name_is_returned()
     {
         using var app = TestApp.Create();
         var helper = app.Get<IAppHelper>();
 
         Assert.Equal("a &lt;b&gt;<br/>c<br/>d<br/>e", helper.ReplaceEnvironmentNewline("a <b>\r\nc\nd\re", "<br/>"));
-        Assert.Equal(nameof(J5_newlines_are_replaced_after_html_encoding_and_caller_name_is_returned), helper.GetValue());
+        Assert.Equal(nameof(Newlines_are_replaced_after_html_encoding_and_caller_name_is_returned), helper.GetValue());
     }
 
     [Fact]
-    public void J6_fake_values_and_empty_values_when_configured()
+    public void Fake_values_and_empty_values_when_configured()
     {
         using var app = TestApp.Create();
         var fake = app.Get<IFakeHelper>();
@@ -91,7 +91,7 @@ public class AppHelperTests
     }
 
     [Fact]
-    public async Task J7_dictionary_filter_becomes_a_dynamic_linq_predicate()
+    public async Task Dictionary_filter_becomes_a_dynamic_linq_predicate()
     {
         using var app = TestApp.Create();
         var filter = app.Get<ILookupFilterHelper>();

@@ -47,7 +47,7 @@ public class AspNetCoreTests
     }
 
     [Fact]
-    public async Task J32_reads_the_first_uploaded_file_of_a_multipart_request()
+    public async Task Reads_the_first_uploaded_file_of_a_multipart_request()
     {
         var form = new MultipartFormDataContent
         {
@@ -68,7 +68,7 @@ public class AspNetCoreTests
     }
 
     [Fact]
-    public async Task J33_api_metadata_filter_sets_the_api_number_header_in_mvc()
+    public async Task Api_metadata_filter_sets_the_api_number_header_in_mvc()
     {
         var builder = WebApplication.CreateSlimBuilder();
         builder.WebHost.UseTestServer();
@@ -94,7 +94,7 @@ public class AspNetCoreTests
     }
 
     [Fact]
-    public async Task J33_async_result_filter_cancels_an_empty_result()
+    public async Task Async_result_filter_cancels_an_empty_result()
     {
         var action = new ActionContext(new DefaultHttpContext(), new RouteData(), new ActionDescriptor());
         var filter = new SampleAsyncResultFilter();

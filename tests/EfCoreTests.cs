@@ -61,7 +61,7 @@ public class EfCoreTests
     }
 
     [Fact]
-    public async Task J34_dates_as_text_encrypted_columns_comments_and_bulk_concurrency_stamp()
+    public async Task Dates_as_text_encrypted_columns_comments_and_bulk_concurrency_stamp()
     {
         using var app = TestApp.Create();
         await using var connection = await OpenAsync();

@@ -22,7 +22,7 @@ public class EnumHelperTests
     }
 
     [Fact]
-    public void J20_enum_descriptions_and_dictionaries()
+    public void Enum_descriptions_and_dictionaries()
     {
         Assert.Equal("红", PlainEnumHelper.GetDescription(Color.Red));
         Assert.Equal("Green", PlainEnumHelper.GetDescription(Color.Green));

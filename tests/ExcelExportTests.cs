@@ -102,7 +102,7 @@ public class ExcelExportTests
     };
 
     [Fact]
-    public async Task J25_list_exports_with_title_merged_headers_limit_and_columns_and_into_templates()
+    public async Task List_exports_with_title_merged_headers_limit_and_columns_and_into_templates()
     {
         using var app = TestApp.Create();
         var assistant = app.Get<IAppAssistant>();

@@ -50,7 +50,7 @@ public class ExcelHelperTests
     }
 
     [Fact]
-    public void J26_error_reasons_are_added_as_a_last_column_row_by_row()
+    public void Error_reasons_are_added_as_a_last_column_row_by_row()
     {
         var source = ExcelFiles.Xlsx(new object[] { "姓名", "年龄" }, new object[] { "张三", 30 }, new object[] { "李四", 41 });
 
@@ -63,7 +63,7 @@ public class ExcelHelperTests
     }
 
     [Fact]
-    public void J27_rows_become_items_by_display_names()
+    public void Rows_become_items_by_display_names()
     {
         var bytes = ExcelFiles.Xlsx(
             new object[] { "姓名", "年龄", "备注", " 分数 ", "在职", "入职日期", "级别" },
@@ -81,7 +81,7 @@ public class ExcelHelperTests
     }
 
     [Fact]
-    public async Task J28_template_is_filled_below_its_header_matching_display_names_without_whitespace()
+    public async Task Template_is_filled_below_its_header_matching_display_names_without_whitespace()
     {
         var template = ExcelFiles.Xlsx(new object[] { "书 名", "价\n格", "备注" }, new object[] { "合计" });
         var lines = new object[] { new Line { Name = "甲", Price = 10, Note = "n1" }, new Line { Name = "乙", Price = 20, Note = "n2" } };
@@ -122,7 +122,7 @@ public class ExcelHelperTests
     }
 
     [Fact]
-    public void J29_theme_custDash_after_prstDash_is_removed_and_clean_workbooks_are_returned_as_is()
+    public void Theme_custDash_after_prstDash_is_removed_and_clean_workbooks_are_returned_as_is()
     {
         var theme = $"<a:theme {ThemeNs}><a:ln w=\"9525\"><a:prstDash val=\"solid\"/><a:custDash><a:ds d=\"1\" sp=\"1\"/></a:custDash></a:ln></a:theme>";
 
@@ -146,7 +146,7 @@ public class ExcelHelperTests
     }
 
     [Fact]
-    public void J30_import_checks_duplicates_item_names_dictionary_codes_and_yes_no()
+    public void Import_checks_duplicates_item_names_dictionary_codes_and_yes_no()
     {
         var errors = new List<ExcelImportRowError>();
         ExcelImportValidationHelper.MarkDuplicates(

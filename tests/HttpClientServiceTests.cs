@@ -42,7 +42,7 @@ public class HttpClientServiceTests
     }
 
     [Fact]
-    public async Task J8_get_and_post_return_text_and_failures_become_user_friendly()
+    public async Task Get_and_post_return_text_and_failures_become_user_friendly()
     {
         using var app = TestApp.Create();
         await using var server = await StartDownstreamAsync();
@@ -65,7 +65,7 @@ public class HttpClientServiceTests
     }
 
     [Fact]
-    public async Task J9_send_returns_call_results_of_each_kind_and_ensure_ok_throws_on_failure()
+    public async Task Send_returns_call_results_of_each_kind_and_ensure_ok_throws_on_failure()
     {
         using var app = TestApp.Create();
         await using var server = await StartDownstreamAsync();

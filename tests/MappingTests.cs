@@ -41,7 +41,7 @@ public class MappingTests
     }
 
     [Fact]
-    public void J18_copy_properties_map_and_project_to_unity_dto()
+    public void Copy_properties_map_and_project_to_unity_dto()
     {
         var source = new Source { NAME = "a", Count = 5, Price = "12", Code = "x", Secret = "s", Fixed = 9 };
         var target = new Target();
@@ -86,7 +86,7 @@ public class MappingTests
     }
 
     [Fact]
-    public void J19_automapper_ignore_rules()
+    public void Automapper_ignore_rules()
     {
         Assert.Throws<AutoMapperConfigurationException>(() =>
             new MapperConfiguration(c => c.CreateMap<Plain, Entity>()).AssertConfigurationIsValid());

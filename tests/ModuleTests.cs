@@ -20,7 +20,7 @@ public class ModuleTests
     }
 
     [Fact]
-    public async Task J1_module_starts_resolves_services_and_configures_yq_and_encryption()
+    public async Task Module_starts_resolves_services_and_configures_yq_and_encryption()
     {
         var handler = new CountingHandler(HttpStatusCode.ServiceUnavailable, HttpStatusCode.OK);
         using var app = TestApp.Create(services =>
@@ -50,7 +50,7 @@ public class ModuleTests
     }
 
     [Fact]
-    public void J2_base_texts_come_from_the_embedded_json()
+    public void Base_texts_come_from_the_embedded_json()
     {
         using var app = TestApp.Create();
         var localizer = app.Get<IAppHelper>().BaseStringLocalizer();
@@ -62,7 +62,7 @@ public class ModuleTests
     }
 
     [Fact]
-    public async Task J35_setting_defaults_are_defined()
+    public async Task Setting_defaults_are_defined()
     {
         using var app = TestApp.Create();
         var definitions = app.Get<ISettingDefinitionManager>();

@@ -13,7 +13,7 @@ public class OneAppServiceExcelTests
     }
 
     [Fact]
-    public async Task J14_books_export_filtered_to_xlsx_and_import_with_tenant_and_unique_id()
+    public async Task Books_export_filtered_to_xlsx_and_import_with_tenant_and_unique_id()
     {
         using var home = new ExcelFiles.TempHome();
         var dataFolder = Path.Combine(home.Path, ".local", "share");

@@ -14,7 +14,7 @@ public class OneAppServiceTests
     };
 
     [Fact]
-    public async Task J13_crud_service_lists_gets_clones_deletes_and_writes_many()
+    public async Task Crud_service_lists_gets_clones_deletes_and_writes_many()
     {
         using var app = TestApp.Create();
         var books = app.Get<BookAppService>();

@@ -11,7 +11,7 @@ public class PagingTests
     private static readonly IQueryable<Book> Shelf = Books(("b", 30), ("d", 10), ("a", 40), ("c", 20), ("e", 5));
 
     [Fact]
-    public async Task J16_paged_result_filters_sorts_by_the_input_and_pages()
+    public async Task Paged_result_filters_sorts_by_the_input_and_pages()
     {
         using var app = TestApp.Create();
         var executer = app.Get<IAsyncQueryableExecuter>();
@@ -44,7 +44,7 @@ public class PagingTests
     }
 
     [Fact]
-    public void J17_page_index_and_size_become_skip_and_max_and_inputs_give_cache_keys()
+    public void Page_index_and_size_become_skip_and_max_and_inputs_give_cache_keys()
     {
         var lookup = new KeywordLookup { PageIndex = 3, PageSize = 20, Predicate = "a", Sorting = "Name" };
         Assert.Equal((40, 20), (lookup.SkipCount, lookup.MaxResultCount));

@@ -21,7 +21,7 @@ public class PureAppServiceTests
     }
 
     [Fact]
-    public async Task J15_pure_service_creates_in_batches_reads_detail_and_deletes_for_good()
+    public async Task Pure_service_creates_in_batches_reads_detail_and_deletes_for_good()
     {
         using var app = TestApp.Create();
         var books = app.Get<BookPureAppService>();

@@ -12,7 +12,7 @@ public class RemoteServiceErrorHelperTests
         new(new RemoteServiceErrorInfo(message), inner) { HttpStatusCode = status };
 
     [Fact]
-    public void J12_remote_failures_get_friendly_messages()
+    public void Remote_failures_get_friendly_messages()
     {
         Assert.Equal(RemoteServiceErrorHelper.ServiceUnavailableMessage,
             RemoteServiceErrorHelper.GetFriendlyMessage(new HttpRequestException("refused")));

@@ -35,7 +35,7 @@ public class RemoteServiceTokenHandlerTests
     }
 
     [Fact]
-    public async Task J10_forwards_bearer_else_fetches_and_caches_an_app_token_and_adds_tenant()
+    public async Task Forwards_bearer_else_fetches_and_caches_an_app_token_and_adds_tenant()
     {
         using var app = TestApp.Create();
         await using var auth = await TokenEndpoint.StartAsync("app", "secret");

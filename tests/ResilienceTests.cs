@@ -64,7 +64,7 @@ public class ResilienceTests
     }
 
     [Fact]
-    public async Task J11_named_client_retries_a_transient_get_until_it_succeeds()
+    public async Task Named_client_retries_a_transient_get_until_it_succeeds()
     {
         var handler = new StubHandler(HttpStatusCode.ServiceUnavailable, HttpStatusCode.RequestTimeout, HttpStatusCode.OK);
         var client = ClientOver(handler);

@@ -5,7 +5,7 @@ namespace Oblalix.Web.Foundation.Tests;
 public class SmallHelperTests
 {
     [Fact]
-    public void J36_layout_state_notifies_once_per_real_change()
+    public void Layout_state_notifies_once_per_real_change()
     {
         var state = new LayoutStateService();
         var changes = 0;
@@ -42,7 +42,7 @@ public class SmallHelperTests
     }
 
     [Fact]
-    public void J37_media_service_base_url_is_normalised()
+    public void Media_service_base_url_is_normalised()
     {
         Assert.Null(MediaServiceOptions.Normalize(" "));
         Assert.Equal("http://127.0.0.1:44391/api/media-service", MediaServiceOptions.Normalize("http://127.0.0.1:44391/"));
@@ -54,7 +54,7 @@ public class SmallHelperTests
     }
 
     [Fact]
-    public void J38_picture_check_of_an_uploaded_file()
+    public void Picture_check_of_an_uploaded_file()
     {
         Assert.True(new UploadFileResponseModel { Extension = ".PNG" }.IsPicture());
         Assert.False(new UploadFileResponseModel { Extension = "png" }.IsPicture());

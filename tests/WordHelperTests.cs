@@ -17,7 +17,7 @@ public class WordHelperTests
         new(texts.Select(t => new Run(new Text(t) { Space = SpaceProcessingModeValues.Preserve })));
 
     [Fact]
-    public async Task J31_one_word_document_per_item_with_split_placeholders_replaced()
+    public async Task One_word_document_per_item_with_split_placeholders_replaced()
     {
         using var home = new ExcelFiles.TempHome();
         var templateDir = Path.Combine(home.Path, "Desktop", "Template");
