@@ -434,11 +434,10 @@ namespace Oblalix.Web.Foundation
 
             if (string.IsNullOrWhiteSpace(fileName))
             {
-                fileName = typeof(TGetOutputDto).Name + "导出_" + await AppHelper.CreateUniqueIdAsync() + ".xlsx";
+                fileName = await CreateExportFileNameAsync();
             }
 
-            var dataFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            var baseFolder = Path.GetFullPath(string.IsNullOrEmpty(dataFolder) ? Directory.GetCurrentDirectory() : dataFolder);
+            var baseFolder = GetDataFolder();
             var filePath = Path.GetFullPath(Path.Combine(baseFolder, fileName));
             var relativePath = Path.GetRelativePath(baseFolder, filePath);
             if (relativePath == "."
@@ -473,6 +472,19 @@ namespace Oblalix.Web.Foundation
                 // 清理临时文件
                 DeleteFileIfExists(filePath);
             }
+        }
+        private async Task<string> CreateExportFileNameAsync()
+        {
+            return typeof(TGetOutputDto).Name + "导出_" + await AppHelper.CreateUniqueIdAsync() + ".xlsx";
+        }
+        /// <summary>
+        /// The folder DownloadExcelAsync writes its temporary file to and ImportExcelAsync reads from:
+        /// LocalApplicationData, else the current folder.
+        /// </summary>
+        private static string GetDataFolder()
+        {
+            var dataFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            return Path.GetFullPath(string.IsNullOrEmpty(dataFolder) ? Directory.GetCurrentDirectory() : dataFolder);
         }
         private async Task GenerateExcelFileAsync(string filePath, DataTable dataTable, bool isColumnWritten)
         {
@@ -513,7 +525,7 @@ namespace Oblalix.Web.Foundation
         {
             if (string.IsNullOrWhiteSpace(fileName))
             {
-                fileName = typeof(TGetOutputDto).Name + "导出_" + await AppHelper.CreateUniqueIdAsync() + ".xlsx";
+                fileName = await CreateExportFileNameAsync();
             }
 
             return new FileContentResult(await DownloadExcelAsync(input, fileName, isColumnWritten), "application/ms-excel")
@@ -535,8 +547,7 @@ namespace Oblalix.Web.Foundation
                 throw new UserFriendlyException("文件路径不能为空");
             }
 
-            var dataFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            var baseFolder = Path.GetFullPath(string.IsNullOrEmpty(dataFolder) ? Directory.GetCurrentDirectory() : dataFolder);
+            var baseFolder = GetDataFolder();
             filePath = Path.GetFullPath(Path.Combine(baseFolder, filePath));
             if (!filePath.StartsWith(Path.TrimEndingDirectorySeparator(baseFolder) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
             {
